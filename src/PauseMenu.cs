@@ -190,11 +190,11 @@ public class PauseMenu : MonoBehaviour
 			case ShowResult.Finished:
 				AdController.SHOWADS = false;
 
-				// Reads "freeAds" but writes a key named "PlayerPrefs".
+				// Reads and writes the same key, "freeAds".
 				int freeAds = PlayerPrefs.GetInt("freeAds");
 				if (freeAds >= 3)
 				{
-					PlayerPrefs.SetInt("PlayerPrefs", 3);
+					PlayerPrefs.SetInt("freeAds", 3);
 				}
 
 				break;

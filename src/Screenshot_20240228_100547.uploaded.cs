@@ -520,6 +520,7 @@ public class MainMenu : MonoBehaviour
         interstitial = new InterstitialAd(interstitialId);
         // Create an empty ad request.
         AdRequest interstitialRequest = new AdRequest.Builder().Build();
+        interstitial.LoadAd(interstitialRequest);
     }
 
     IEnumerator pendingAd()
@@ -905,7 +906,7 @@ public class MainMenu : MonoBehaviour
         Advertisement.Show(myPlacementId, options);
     }
 
-    void changeNickname()
+    public void changeNickname()
     {
         if (nicknameInput.text != string.Empty)
         {
