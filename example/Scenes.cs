@@ -95,7 +95,7 @@ public static class Scenes
     static readonly string[] ShipWords = { "Elige una nave", "Выберите корабль", "船を選んで", "Escolha uma nave", "选择一艘飞船", "اختر سفينة", "함선을 고르세요", "Pick a ship" };
     static readonly string[] TileWords = { "Elige una casilla", "Выберите клетку", "マスを選んで", "Escolha uma casa", "选择一个格子", "اختر مربعا", "칸을 고르세요", "Pick a tile" };
     static readonly string[] WaitWords = { "Espera", "Ждите", "待って", "Aguarde", "请等待", "انتظر", "기다리세요", "Wait" };
-    static readonly string[] StartWords = { "¡Empiezas tú!", "Вы начинаете!", "あなたから!", "Você começa!", "你先开始!", "أنت تبدأ!", "당신이 먼저!", "You start!" };
+    internal static readonly string[] StartWords = { "¡Empiezas tú!", "Вы начинаете!", "あなたから!", "Você começa!", "你先开始!", "أنت تبدأ!", "당신이 먼저!", "You start!" };
     static readonly string[] WinWords = { "¡Ganaste!", "Вы победили!", "勝利!", "Você venceu!", "你赢了!", "لقد فزت!", "승리!", "You win!" };
     static readonly string[] LoseWords = { "Perdiste", "Вы проиграли", "敗北", "Você perdeu", "你输了", "لقد خسرت", "패배", "You lose" };
     static readonly string[] DisconnectWords = { "El rival se fue", "Соперник вышел", "相手が退出しました", "O rival saiu", "对手已离开", "غادر الخصم", "상대가 나갔습니다", "Opponent left" };
@@ -151,6 +151,10 @@ public static class Scenes
     static GameObject[] Slots(string side, float y, int direction)
     {
         float[] xs = { -2, 0, 2.2f, 3.6f };
+        // The waiting cards (slots 2 and 3) lie under a cover: only the two in hand can be picked.
+        GameObject cover = Make(side + "_Queue", 2.9f * direction, y, null, typeof(BoxCollider2D));
+        cover.transform.localPosition = new Vector3(2.9f * direction, y, -1);
+        cover.GetComponent<BoxCollider2D>().size = new Vector2(3, 2);
         return xs.Select((x, i) => Make(side + "_Slot" + i, x * direction, y, null)).ToArray();
     }
 
