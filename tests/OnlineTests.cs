@@ -80,6 +80,12 @@ public class OnlineTests
         Run(0.1f);
     }
 
+    static void AssertTile(System.Text.Json.Nodes.JsonObject message, string x, string y)
+    {
+        Assert.Equal(x, (string)message["tile_x"]);
+        Assert.Equal(y, (string)message["tile_y"]);
+    }
+
     static void BothReady(Opponent host)
     {
         Do("press Camera HideWhoStarts");
@@ -117,19 +123,13 @@ public class OnlineTests
         Do("tap p2_ship2");
         Assert.Equal("p2_ship2", (string)host.Expect("piecePicked")["pieceName"]);
         TouchTile(1, 5);
-        JsonTile(host.Expect("tilePicked"), "1", "5");
+        AssertTile(host.Expect("tilePicked"), "1", "5");
         Until(() => GameController.ISP1TURN);
         Assert.Equal(new Vector2(1, 5), Ship("p2_ship2").pos);
 
         host.Dispose();
         Until(() => Match.state == StatesEnum.finished_game);
         Assert.Equal("Opponent left", Text("WinText"));
-    }
-
-    static void JsonTile(System.Text.Json.Nodes.JsonObject message, string x, string y)
-    {
-        Assert.Equal(x, (string)message["tile_x"]);
-        Assert.Equal(y, (string)message["tile_y"]);
     }
 
     [Fact]
