@@ -16,7 +16,7 @@ namespace UnityEngine
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static float time;
-        internal static int frame;
+        static int frame;
         internal static bool keyEscape, mouseDown;
         internal static Vector3 mousePosition;
 
