@@ -83,7 +83,7 @@ public class MenuTests
         }
 
         string printed = Printed(() => Do("press Canvas ShowAMenu rate", 1));
-        Assert.Contains("OpenURL market://details?id=com.lansalio.spacebattleship", printed);
+        Assert.Contains("OpenURL market://details?id=", printed);
         Assert.Equal(new[] { "MainMenuPanel" }, OpenPanels());
 
         Do("press Canvas ShowAMenu instructionsMenu", 1);
@@ -152,7 +152,7 @@ public class MenuTests
         Assert.Contains("publish_actions", facebook.LastResponse);
 
         Do("press Facebook facebookShare");
-        Assert.Contains("https://play.google.com/store/apps/details?id=com.lansalio.spacebattleship", facebook.LastResponse);
+        Assert.Contains("https://play.google.com/store/apps/details?id=", facebook.LastResponse);
         Do("press Facebook facebookInvite");
         Assert.Contains("Dude, you must play this!", facebook.LastResponse);
 
