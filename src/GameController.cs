@@ -1194,8 +1194,10 @@ public class GameController : MonoBehaviour {
 
     IEnumerator OpponentQuitCoroutine() {
         // The 0.75 s delay lets any move already in progress finish before the end panel covers
-        // the board.
+        // the board; a match that ended meanwhile keeps its result.
         yield return new WaitForSeconds(0.75f);
+        if (state == StatesEnum.finished_game)
+            yield break;
         // destroy lobby panel.
         whoStarts.transform.parent.gameObject.SetActive(false);
 

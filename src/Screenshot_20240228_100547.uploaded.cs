@@ -845,9 +845,8 @@ public class MainMenu : MonoBehaviour
                     AdController.WITHFRIEND = false;
                     AdController.ISQUICKMATCH = false;
                     GameObject.Find("AdController").GetComponent<SocketClient>().CloseConnection();
-                    // This goes back to the "PlayMenu" state even when the main menu was shown, so
-                    // that Escape there returns from the play menu.
-                    currentMenu = "PlayMenu";
+                    // The state is that of the menu shown again, so that its buttons and Escape work.
+                    currentMenu = isPlayMenuActive ? "PlayMenu" : "mainManu";
                     break;
                 case "PlayButton":
                     // The banner is static and would stay on screen in the next scene, so it is

@@ -93,6 +93,13 @@ public class MenuTests
             return Text("InstructionsTitle");
         }).ToArray();
         Assert.Equal(new[] { "How to win!", "How to win!", "The Cards", "The Cards", "Cards rotation" }, titles);
+
+        // A room left from the main menu goes back there, and its play button still works.
+        Do("press Canvas ShowAMenu playWithFriendMenu", 1);
+        Do("press Canvas ShowAMenu createRoom", 1);
+        Do("press Canvas ShowAMenu closeQuickMatchModal", 1);
+        Do("press Canvas ShowAMenu PlayMenu", 1);
+        Assert.Equal(new[] { "PlayMenu" }, OpenPanels());
     }
 
     [Fact]

@@ -71,7 +71,7 @@ namespace SocketIO
         public WebSocket socket { get { return ws; } }
         
         /// <summary>
-        /// Filled from the websocket thread and drained by the Start coroutine.
+        /// Filled from the websocket thread and drained by the Start coroutine, each under a lock on it.
         /// </summary>
         List<WebSocketSharp.MessageEventArgs> queue = new List<WebSocketSharp.MessageEventArgs>();
 
@@ -95,6 +95,7 @@ namespace SocketIO
             {
                 // Sorts the queue by datetime and then handles only the oldest message, so at most
                 // one message is handled every 0.2 seconds.
+                lock (queue)
                 if (queue.Count > 0)
                 {
                     //ordena a lista pelo datetime
@@ -128,10 +129,10 @@ namespace SocketIO
                             AdController.ONLINE_ID = myTempObject.user_unique_id;
 
                             string my_nickname = PlayerPrefs.GetString("nickname");
-                            // Values are joined in by hand without escaping, so a quote in a
-                            // nickname produces invalid JSON.
-                            string msgPairingInfo = "{\"user_unique_id\": \"" + myTempObject.user_unique_id + "\", \"with_friend\": \"" + AdController.WITHFRIEND + "\", \"with_friend_ismale\": \"" + AdController.WITHFRIEND_ISMALE + "\", \"friend_nickname\": \"" + AdController.FRIENDNICKNAME +
-                                "\", \"my_nickname\": \"" + my_nickname + "\", \"current_version\": \"" + current_app_version + "\", \"messageEvent\": \"getPairingInfo\"}";
+                            // Values are joined in by hand; the nicknames, typed by players, have
+                            // their backslashes and quotes escaped so the JSON stays valid.
+                            string msgPairingInfo = "{\"user_unique_id\": \"" + myTempObject.user_unique_id + "\", \"with_friend\": \"" + AdController.WITHFRIEND + "\", \"with_friend_ismale\": \"" + AdController.WITHFRIEND_ISMALE + "\", \"friend_nickname\": \"" + AdController.FRIENDNICKNAME.Replace("\\", "\\\\").Replace("\"", "\\\"") +
+                                "\", \"my_nickname\": \"" + my_nickname.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\", \"current_version\": \"" + current_app_version + "\", \"messageEvent\": \"getPairingInfo\"}";
                             ws.Send(msgPairingInfo);
 
                             break;
@@ -286,7 +287,8 @@ namespace SocketIO
 
         private void OnMessage(object sender, WebSocketSharp.MessageEventArgs e)
         {
-            queue.Add(e);
+            lock (queue)
+                queue.Add(e);
         }
 
         /// <summary>
