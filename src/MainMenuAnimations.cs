@@ -13,10 +13,10 @@ public class MainMenuAnimations : MonoBehaviour
     {
         // Start a quarter turn back (-90° as radians, 90 × π/180), so the first Update frame puts
         // the object straight below the centre.
-        angle -= (float)(90 * 0.01745329251994329576923690768489);
+        angle -= 90 * Mathf.Deg2Rad;
         // One full turn (360° as radians). Dividing by speed in Update makes one lap take speed
         // seconds, so with the default 5 a lap takes 5 seconds.
-        angularSpeed = (float)(360 * 0.01745329251994329576923690768489);
+        angularSpeed = 360 * Mathf.Deg2Rad;
         // The centre of the circle is one radius above the placed position, so the object starts
         // out on the circle at its bottom point rather than jumping there on the first frame.
         transform.position = new Vector2(transform.position.x, transform.position.y + radius);
