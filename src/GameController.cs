@@ -253,14 +253,14 @@ public class GameController : MonoBehaviour {
 
                     // Slots 0 and 1 of cardsInGame go to player 1's hand and slots 3 and 4 to
                     // player 2's. Slots 2 and 5 sit in position 2 as each side's waiting card.
-                    GameObject b1 = (GameObject)Instantiate(cardsInGame[0], p1_CardPositions[0].transform.position, Quaternion.identity);
-                    GameObject b2 = (GameObject)Instantiate(cardsInGame[1], p1_CardPositions[1].transform.position, Quaternion.identity);
+                    GameObject b1 = Instantiate(cardsInGame[0], p1_CardPositions[0].transform.position, Quaternion.identity);
+                    GameObject b2 = Instantiate(cardsInGame[1], p1_CardPositions[1].transform.position, Quaternion.identity);
 
-                    GameObject b3 = (GameObject)Instantiate(cardsInGame[3], p2_CardPositions[0].transform.position, Quaternion.identity);
-                    GameObject b4 = (GameObject)Instantiate(cardsInGame[4], p2_CardPositions[1].transform.position, Quaternion.identity);
+                    GameObject b3 = Instantiate(cardsInGame[3], p2_CardPositions[0].transform.position, Quaternion.identity);
+                    GameObject b4 = Instantiate(cardsInGame[4], p2_CardPositions[1].transform.position, Quaternion.identity);
 
-                    GameObject b5 = (GameObject)Instantiate(cardsInGame[2], p1_CardPositions[2].transform.position, Quaternion.identity);
-                    GameObject b6 = (GameObject)Instantiate(cardsInGame[5], p2_CardPositions[2].transform.position, Quaternion.identity);
+                    GameObject b5 = Instantiate(cardsInGame[2], p1_CardPositions[2].transform.position, Quaternion.identity);
+                    GameObject b6 = Instantiate(cardsInGame[5], p2_CardPositions[2].transform.position, Quaternion.identity);
 
 
                     b1.GetComponent<Card>().onP1Side = true;
@@ -430,7 +430,7 @@ public class GameController : MonoBehaviour {
                     ClearTiles();
                     // The meteor starts at the slot on the side of the player who is not moving,
                     // which is index 3 of that side's card positions.
-                    Vector2 meteorInitPosition = (Vector2)(!ISP1TURN ? p1_CardPositions[3].transform.position : p2_CardPositions[3].transform.position);
+                    Vector2 meteorInitPosition = !ISP1TURN ? p1_CardPositions[3].transform.position : p2_CardPositions[3].transform.position;
                     meteorInst = Instantiate(meteor, meteorInitPosition, Quaternion.identity);
                     meteorInst.GetComponent<Meteor>().changeSprite(ISP1TURN);
                     state = StatesEnum.meteor_crashing;
