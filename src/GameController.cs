@@ -762,13 +762,11 @@ public class GameController : MonoBehaviour {
             material.mainTexture = null;
 
             foreach (Vector2 v in paintedTiles) {
-                Vector2 pair = v;
-
-                if (material.name == pair.x + "_" + pair.y + " (Instance)") {
+                if (material.name == v.x + "_" + v.y + " (Instance)") {
                     // Offsets the shared target texture so that only the part matching this tile
                     // shows. The y value counts from the top row because the texture's v axis runs
                     // the other way.
-                    material.SetTextureOffset("_MainTex", new Vector2(-pair.x,-(numTiles - 1 -pair.y)));
+                    material.SetTextureOffset("_MainTex", new Vector2(-v.x,-(numTiles - 1 -v.y)));
                     material.color = tile_available;
                     if (!isDestroyCard) {
                         material.mainTexture = target_green;
@@ -849,8 +847,7 @@ public class GameController : MonoBehaviour {
     /// meteor removes it directly. Only the first match is handled.
     /// </summary>
     private bool isEnemyMopBeaten(Vector2 tile, bool isAShot) {
-        GameObject[] tempGO = GameObject.FindGameObjectsWithTag("Piece");
-        foreach (GameObject g in tempGO) {
+        foreach (GameObject g in GameObject.FindGameObjectsWithTag("Piece")) {
             Pieces p = g.GetComponent<Pieces>();
             if (p.pos == tile) {
                 if (ISP1TURN != p.isP1Piece) {
@@ -876,8 +873,7 @@ public class GameController : MonoBehaviour {
     /// they can be attacked.
     /// </summary>
     private bool isTileFree(Vector2 tile) {
-        GameObject[] tempGO = GameObject.FindGameObjectsWithTag("Piece");
-        foreach (GameObject g in tempGO) {
+        foreach (GameObject g in GameObject.FindGameObjectsWithTag("Piece")) {
             Pieces p = g.GetComponent<Pieces>();
             if (p.pos == tile) {
                 if (ISP1TURN == p.isP1Piece) {

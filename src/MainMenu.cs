@@ -74,8 +74,6 @@ public class MainMenu : MonoBehaviour
         AdRequest request = new AdRequest.Builder().Build();
         bannerView.LoadAd(request);
 
-        // Interstitial bookkeeping lives in PlayerPrefs, so the counters carry across sessions.
-        int interstitialsWatched = PlayerPrefs.GetInt("interstitialsWatched");
         interstitial = new InterstitialAd(interstitialId);
         // Create an empty ad request.
         AdRequest interstitialRequest = new AdRequest.Builder().Build();

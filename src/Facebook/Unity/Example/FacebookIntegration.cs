@@ -110,7 +110,7 @@ namespace Facebook.Unity.Example
             list.Add("publish_actions");
             // The login asks for publish_actions; its outcome, including cancel or error, goes to
             // HandleResult.
-            FB.LogInWithPublishPermissions(new List<string>(list), this.HandleResult);
+            FB.LogInWithPublishPermissions(list, this.HandleResult);
         }
 
         private void CallFBLogout()
