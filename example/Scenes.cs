@@ -117,7 +117,7 @@ public static class Scenes
     }
 
     // Moves from player 1's side: +y is towards the rival. Cards 0-7 and 8-15 are the two groups
-    // chooseFiveCards draws from; each card's name says its moves.
+    // chooseSixCards draws from; each card's name says its moves.
     static readonly int[][] Moves =
     {
         new[] { 0, 1 }, new[] { -1, 1, 1, 1 }, new[] { -1, 0, 1, 0 }, new[] { 0, 1, 0, -1 },

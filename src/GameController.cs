@@ -242,12 +242,12 @@ public class GameController : MonoBehaviour {
                     if (AdController.ISQUICKMATCH) {
 
                         if (AdController.ISMALE) {
-                            chooseFiveCards();
+                            chooseSixCards();
                             sendChosenCards();
                         }
                     }
                     else {
-                        chooseFiveCards();
+                        chooseSixCards();
                     }
 
 
@@ -283,7 +283,7 @@ public class GameController : MonoBehaviour {
 
 
 
-                    removeMopsColliders();
+                    removePiecesColliders();
 
                     state = StatesEnum.ready;
                     break;
@@ -450,7 +450,7 @@ public class GameController : MonoBehaviour {
 
                         Destroy(exp, 0.75f);
                         // A meteor on the rival flagship's tile ends the game at once. Otherwise
-                        // isEnemyMopBeaten removes any other enemy piece on that tile.
+                        // isEnemyPieceBeaten removes any other enemy piece on that tile.
                         if (ISP1TURN) {
                             if (tileToMove == boss2.GetComponent<Pieces>().pos) {
                                 winner = 1;
@@ -471,7 +471,7 @@ public class GameController : MonoBehaviour {
                             }
                         }
 
-                        isEnemyMopBeaten(tileToMove, false);
+                        isEnemyPieceBeaten(tileToMove, false);
 
 					    AudioSourceCards.clip = cardHide;
 					    AudioSourceCards.Play ();
@@ -485,9 +485,9 @@ public class GameController : MonoBehaviour {
 
                     Vector2 basePoint = new Vector2(tileWidth * tileToMove.x, tileHeight * tileToMove.y) + offset + new Vector2(tileWidth / 2, tileHeight / 2);
 
-                    // Called every frame while the piece travels. isEnemyMopBeaten returns after
+                    // Called every frame while the piece travels. isEnemyPieceBeaten returns after
                     // the first un-beaten enemy piece on the tile.
-                    isEnemyMopBeaten(tileToMove, true);
+                    isEnemyPieceBeaten(tileToMove, true);
 
                     // The 0.4 s delay gives time for the rotation from lookAt2D to show before the
                     // ship moves.
@@ -511,7 +511,7 @@ public class GameController : MonoBehaviour {
                                 }
                             }
                             // pos is updated only after the move ends, so isTileFree and
-                            // isEnemyMopBeaten still see the old position while the ship is
+                            // isEnemyPieceBeaten still see the old position while the ship is
                             // travelling.
                             SELECTEDPIECE.GetComponent<Pieces>().pos = tileToMove;
                             SELECTEDPIECE.GetComponent<Pieces>().ResetRotation();
@@ -660,7 +660,7 @@ public class GameController : MonoBehaviour {
                     #endregion
                     // Only the pieces of the side whose turn it is keep active colliders, so a tap
                     // can only select that side's ships.
-                    removeMopsColliders();
+                    removePiecesColliders();
                     state = StatesEnum.play_selection;
                     break;
                 case StatesEnum.end_game:
@@ -846,7 +846,7 @@ public class GameController : MonoBehaviour {
     /// Looks for an un-beaten enemy piece on the tile. A move hands it to the mover's shot; a
     /// meteor removes it directly. Only the first match is handled.
     /// </summary>
-    private bool isEnemyMopBeaten(Vector2 tile, bool isAShot) {
+    private bool isEnemyPieceBeaten(Vector2 tile, bool isAShot) {
         foreach (GameObject g in GameObject.FindGameObjectsWithTag("Piece")) {
             Pieces p = g.GetComponent<Pieces>();
             if (p.pos == tile) {
@@ -909,7 +909,7 @@ public class GameController : MonoBehaviour {
         }
     }
 
-    private void removeMopsColliders() {
+    private void removePiecesColliders() {
 
         Transform p1_transform = GameObject.Find("P1_Pieces").transform;
         Transform p2_transform = GameObject.Find("P2_Pieces").transform;
@@ -995,7 +995,7 @@ public class GameController : MonoBehaviour {
     /// availableCards needs at least 16 entries and availableDestroyCards at least 2, or a loop
     /// never gets two distinct values.
     /// </summary>
-    private void chooseFiveCards() {
+    private void chooseSixCards() {
         List<int> ints = new List<int>();
         int n = 0;
         int j = 0;
@@ -1095,7 +1095,7 @@ public class GameController : MonoBehaviour {
     /// Rebuilds cardsInGame from the indices the host sent. It returns false, and the caller keeps
     /// waiting, until the socket flags the cards as ready and every index parses and is in range.
     /// The first four entries index availableCards and the last two index availableDestroyCards,
-    /// matching the order chooseFiveCards appends them in.
+    /// matching the order chooseSixCards appends them in.
     /// </summary>
     private bool receiveChosenCards() {
         SocketClient tempSocket = GameObject.Find("AdController").GetComponent<SocketClient>();
