@@ -38,10 +38,10 @@ public class Pieces : MonoBehaviour
 	public bool isBeaten;
 	public Transform bullet;
 	private GameController gc;
-	private Vector3 bulletORigin;
+	private Vector3 bulletOrigin;
 
 	private bool bulletMove;
-	private GameObject targetPosition;
+	private GameObject targetShip;
 
 	public float amplitude = 1;
 	public float positionAmplitude = 1;
@@ -67,7 +67,7 @@ public class Pieces : MonoBehaviour
 
 		gc = Camera.main.GetComponent<GameController>();
 
-		bulletORigin = bullet.transform.localPosition;
+		bulletOrigin = bullet.transform.localPosition;
 
 		// Random phases keep ships from bobbing in step with each other.
 		scaleOffset = UnityEngine.Random.Range(0, Mathf.PI * 2);
@@ -126,16 +126,16 @@ public class Pieces : MonoBehaviour
 		if (bullet && bullet.gameObject && bulletMove)
 		{
 			// The bullet moves 15 units per second, so a 3-unit shot lands in about 0.2 seconds.
-			bullet.position = Vector3.MoveTowards(bullet.position, targetPosition.transform.position, Time.deltaTime * 15);
+			bullet.position = Vector3.MoveTowards(bullet.position, targetShip.transform.position, Time.deltaTime * 15);
 
-			if (Vector3.Distance(bullet.position, targetPosition.transform.position) < 0.01f)
+			if (Vector3.Distance(bullet.position, targetShip.transform.position) < 0.01f)
 			{
 				bulletMove = false;
 				bullet.gameObject.SetActive(false);
 
 				// The target is destroyed only when the bullet arrives, not when the shot is
 				// fired.
-				targetPosition.GetComponent<Pieces>().getBeaten();
+				targetShip.GetComponent<Pieces>().getBeaten();
 			}
 		}
 	}
@@ -182,10 +182,10 @@ public class Pieces : MonoBehaviour
 	{
 		// Flagged right away so the target counts as beaten before the bullet reaches it.
 		target.GetComponent<Pieces>().isBeaten = true;
-		targetPosition = target;
+		targetShip = target;
 		bulletMove = true;
 		bullet.gameObject.SetActive(true);
-		bullet.localPosition = bulletORigin;
+		bullet.localPosition = bulletOrigin;
 
 		StartCoroutine(showMuzzle());
 	}
