@@ -117,52 +117,52 @@ namespace SocketIO
                         }
                     }
 
-                    SMessage myTempObject = JsonUtility.FromJson<SMessage>(queue[0].Data);
+                    SMessage received = JsonUtility.FromJson<SMessage>(queue[0].Data);
                     Debug.Log(queue[0].Data);
                     queue.RemoveAt(0);
 
-                    switch (myTempObject.messageEvent)
+                    switch (received.messageEvent)
                     {
                         case "connectionOpened":
                             onlineWaitingText.text = "Waiting for Opponent...";
                             AdController.ISQUICKMATCH = true;
-                            AdController.ONLINE_ID = myTempObject.user_unique_id;
+                            AdController.ONLINE_ID = received.user_unique_id;
 
                             string my_nickname = PlayerPrefs.GetString("nickname");
                             // Values are joined in by hand; the nicknames, typed by players, have
                             // their backslashes and quotes escaped so the JSON stays valid.
-                            string msgPairingInfo = "{\"user_unique_id\": \"" + myTempObject.user_unique_id + "\", \"with_friend\": \"" + AdController.WITHFRIEND + "\", \"with_friend_ismale\": \"" + AdController.WITHFRIEND_ISMALE + "\", \"friend_nickname\": \"" + AdController.FRIENDNICKNAME.Replace("\\", "\\\\").Replace("\"", "\\\"") +
+                            string msgPairingInfo = "{\"user_unique_id\": \"" + received.user_unique_id + "\", \"with_friend\": \"" + AdController.WITHFRIEND + "\", \"with_friend_ismale\": \"" + AdController.WITHFRIEND_ISMALE + "\", \"friend_nickname\": \"" + AdController.FRIENDNICKNAME.Replace("\\", "\\\\").Replace("\"", "\\\"") +
                                 "\", \"my_nickname\": \"" + my_nickname.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\", \"current_version\": \"" + current_app_version + "\", \"messageEvent\": \"getPairingInfo\"}";
                             ws.Send(msgPairingInfo);
 
                             break;
                         case "friendNotFound":
-                            warningMessage = myTempObject.message;
+                            warningMessage = received.message;
                             state = StateConnection.FriendNotFound;
                             break;
                         case "pairingInfo":
-                            AdController.ISMALE = myTempObject.is_male;
+                            AdController.ISMALE = received.is_male;
                             // Only the side with is_male set asks the server for an opponent, so
                             // only one request goes out per pair.
-                            if(myTempObject.is_male)
+                            if(received.is_male)
                             {
-                                string msg = "{\"user_unique_id\": \"" + myTempObject.user_unique_id + "\", \"messageEvent\": \"getOpponent\"}";
+                                string msg = "{\"user_unique_id\": \"" + received.user_unique_id + "\", \"messageEvent\": \"getOpponent\"}";
                                 ws.Send(msg);
                             }
                             break;
                         case "pairedWithOpponent":
                             if (AdController.WITHFRIEND)
                             {
-                                AdController.ISMALE = myTempObject.is_male;
+                                AdController.ISMALE = received.is_male;
                             }
                             state = StateConnection.ChangeLevel;
                             break;
                         case "playerReady":
-                            if (myTempObject.p2_ready)
+                            if (received.p2_ready)
                             {
                                 p2_ready = true;
                             }
-                            if (myTempObject.p1_ready)
+                            if (received.p1_ready)
                             {
                                 p1_ready = true;
                             }
@@ -172,35 +172,35 @@ namespace SocketIO
                             // Only the side without ISMALE takes the card list from the message.
                             if (AdController.ISMALE == false)
                             {
-                                receivedChosenCards = myTempObject.chosen_cards.Split(',');
-                                receivedorderCards = myTempObject.shuffle_order.Split(',');
+                                receivedChosenCards = received.chosen_cards.Split(',');
+                                receivedorderCards = received.shuffle_order.Split(',');
                                 receivedCardsReady = true;
                             }
                             break;
 
                         case "cardPicked":
                             // Messages that carry this client's own id are ignored.
-                            if (AdController.ONLINE_ID != myTempObject.user_unique_id)
+                            if (AdController.ONLINE_ID != received.user_unique_id)
                             {
-                                opponentPickedCard = myTempObject.cardName;
+                                opponentPickedCard = received.cardName;
                                 state = StateConnection.GetPickedCard;
                             }
                             break;
                         case "piecePicked":
-                            if (AdController.ONLINE_ID != myTempObject.user_unique_id)
+                            if (AdController.ONLINE_ID != received.user_unique_id)
                             {
-                                opponentPickedPiece = myTempObject.pieceName;
+                                opponentPickedPiece = received.pieceName;
                                 state = StateConnection.GetPickedPiece;
                             }
                             break;
                         case "tilePicked":
-                            if (AdController.ONLINE_ID != myTempObject.user_unique_id)
+                            if (AdController.ONLINE_ID != received.user_unique_id)
                             {
                                 // A tile is accepted only while it is the opponent's turn.
                                 if ((AdController.ISMALE && GameController.ISP1TURN == false) || ((!AdController.ISMALE) && GameController.ISP1TURN))
                                 {
-                                    opponentTile_x = myTempObject.tile_x;
-                                    opponentTile_y = myTempObject.tile_y;
+                                    opponentTile_x = received.tile_x;
+                                    opponentTile_y = received.tile_y;
                                     receivedTileReady = true;
                                 }
                             }
