@@ -3,7 +3,7 @@ using UnityEngine;
 public class MainMenuAnimations : MonoBehaviour
 {
     float angularSpeed;
-    Vector3 startPostition;
+    Vector3 startPosition;
     float angle;
     public float speed = 5.0f;
     public float radius = 5.0f;
@@ -20,7 +20,7 @@ public class MainMenuAnimations : MonoBehaviour
         // The centre of the circle is one radius above the placed position, so the object starts
         // out on the circle at its bottom point rather than jumping there on the first frame.
         transform.position = new Vector2(transform.position.x, transform.position.y + radius);
-        startPostition = transform.position;
+        startPosition = transform.position;
     }
 
     // Update is called once per frame
@@ -29,6 +29,6 @@ public class MainMenuAnimations : MonoBehaviour
         // Angle grows every frame and is never wrapped. Cos and Sin are periodic, so the position
         // still repeats each lap.
         angle += angularSpeed * Time.deltaTime / speed;
-        transform.position = startPostition + (new Vector3(Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius));
+        transform.position = startPosition + (new Vector3(Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius));
     }
 }
