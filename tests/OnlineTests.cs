@@ -203,7 +203,7 @@ public class OnlineTests
         {
             var socket = await context.WebSockets.AcceptWebSocketAsync();
             Task Send(string json) => socket.SendAsync(Encoding.UTF8.GetBytes(json), System.Net.WebSockets.WebSocketMessageType.Text, true, CancellationToken.None);
-            await Task.Delay(200);
+            await Task.Delay(1000); // as the game server does, so that the client's Connect has ended
             await Send("{\"messageEvent\":\"connectionOpened\",\"user_unique_id\":\"me\",\"datetime\":1}");
             await socket.ReceiveAsync(new byte[4096], CancellationToken.None);
             // Newest first: the tile sent last by the opponent must win, and this client's own is dropped.

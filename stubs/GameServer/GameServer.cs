@@ -72,8 +72,9 @@ public static class GameServer
             if (!context.WebSockets.IsWebSocketRequest) { await next(context); return; }
             Player me = new Player { socket = await context.WebSockets.AcceptWebSocketAsync() };
 
-            // The client fails when a message arrives before its Connect has ended.
-            _ = Task.Delay(200).ContinueWith(_ => Send(me, new JsonObject { ["messageEvent"] = "connectionOpened", ["user_unique_id"] = me.id }));
+            // The client fails when a message arrives before its Connect has ended, which takes
+            // up to about 150 ms the first time in a process, so this waits well beyond that.
+            _ = Task.Delay(1000).ContinueWith(_ => Send(me, new JsonObject { ["messageEvent"] = "connectionOpened", ["user_unique_id"] = me.id }));
 
             byte[] buffer = new byte[16384];
             while (me.socket.State == WebSocketState.Open)
